@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class MenuLemmings : MonoBehaviour
+{
+  public Lemming lemmingPrefab;
+  public float minSpawn = 1;
+  public float maxSpawn = 5;
+  public float nextSpawn;
+  public int lemmingsMax;
+  public int lemmingsActive;
+
+  void Start()
+  {
+    // First spawn delay is random between minSpawn and maxSpawn.
+    nextSpawn = Random.Range(minSpawn, maxSpawn);
+  }
+
+  void Update()
+  {
+  }
+}
