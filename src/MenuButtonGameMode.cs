@@ -31,5 +31,12 @@ public class MenuButtonGameMode : MonoBehaviour
   /// </summary>
   public virtual void OnClicked()
   {
+    // ButtonLevelN starts Level_N from the level map; a locked level does not start.
+    string level = gameObject.name.Replace("ButtonLevel", "Level_");
+    if (playerProfile.IsLevelUnlocked(level))
+    {
+      string number = level.Replace("Level_", string.Empty);
+      GetComponentInParent<MenuGameMode>().LoadLevel(level, "LEVEL " + number, int.Parse(number));
+    }
   }
 }

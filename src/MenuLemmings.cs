@@ -17,5 +17,12 @@ public class MenuLemmings : MonoBehaviour
 
   void Update()
   {
+    nextSpawn -= Time.deltaTime;
+    if (nextSpawn <= 0 && lemmingsActive < lemmingsMax)
+    {
+      Instantiate(lemmingPrefab, transform.position, Quaternion.identity);
+      lemmingsActive++;
+      nextSpawn = Random.Range(minSpawn, maxSpawn);
+    }
   }
 }

@@ -62,7 +62,7 @@ public class MenuLoading : Menu
     stateTime = 0.0f;
     state = State.DownloadPatch;
     labelText.text = "Downloading updates...";
-    Patch.Initialize();
+    GameEnginePatch.Initialize();
   }
 
   public override void Awake()
@@ -146,9 +146,9 @@ public class MenuLoading : Menu
         LoadGame();
       }
 
-      if (!Patch.Instance.isDownloading)
+      if (!GameEnginePatch.Instance.isDownloading)
       {
-        if (Patch.Instance.hasDownloaded)
+        if (GameEnginePatch.Instance.hasDownloaded)
         {
           Debug.Log("MenuLoading: Patch downloaded");
         }
