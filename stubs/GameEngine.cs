@@ -119,12 +119,17 @@ public static class GameEngineMath
   }
 }
 
+/// <summary>A ragdoll here is a body that lies where it fell: it stops moving.</summary>
 public class GameEngineAnimatedCharacter : MonoBehaviour
 {
   public bool isRagdoll;
   public Transform transformLeftHand, transformRightHand;
 
-  public void EnableRagdoll() => isRagdoll = true;
+  public void EnableRagdoll()
+  {
+    isRagdoll = true;
+    GetComponent<Rigidbody>().isKinematic = true;
+  }
 }
 
 public class GameEngineMenu : MonoBehaviour
