@@ -169,4 +169,78 @@ public class Levels
     Assert.False(Play.Active("WallExplodable"));
     Assert.Equal(Ability.Bomb, l.ability);
   }
+
+  [Fact]
+  public void Job11_HazardsAndGoal_FinishEraseGoalCountedOutOnce()
+  {
+    Play.Level();
+    Play.Get<LemmingsManager>("LemmingsManager").lemmingsToSpawn = 10;
+    Play.Do("wait 5.1");
+    Lemming[] w = Play.Walkers;
+    w[0].transform.position = new Vector3(24, -3);
+    w[1].transform.position = new Vector3(-3, 0);
+    w[1].Turn();
+    Assert.True(Play.Until(() => w[0].character.isRagdoll && w[1] == null, 3));
+    Assert.True(w[0].collisionCollider == null);
+    Assert.True(Play.Active("Blood(Clone)"));
+    Assert.Equal(2, Play.Game.lemmingsOut);
+    w[0].Explode(true);
+    Play.Do("wait 0.1");
+    Assert.Equal(2, Play.Game.lemmingsOut);
+
+    Play.Do("Lemming(Clone) GoalReached true");
+    Assert.Equal(1, Play.Game.lemmingsSaved);
+    Assert.Equal(3, Play.Game.lemmingsOut);
+    Assert.True(w[2].transform.localScale.x < 1);
+    Assert.True(w[2].gameObject.activeSelf);
+    Play.Do("wait 0.3");
+    Assert.False(w[2].gameObject.activeSelf);
+  }
+
+  [Fact]
+  public void OnGroundedCancelsExplosionAndFallsOut_EnableRagdollDropsCollider()
+  {
+    Lemming l = Play.Walker(11, -3);
+    Play.Do("Lemming(Clone) Explode", "Lemming(Clone) OnGrounded");
+    Assert.False(l.IsExploding());
+    Assert.True(Play.Until(() => !l.gameObject.activeSelf, 15));
+    Assert.Equal(1, Play.Game.lemmingsOut);
+
+    Play.Do("wait 1", "Lemming(Clone) EnableRagdoll", "wait 0.1");
+    Lemming ragdoll = Play.Walkers[0];
+    Assert.True(ragdoll.character.isRagdoll);
+    Assert.True(ragdoll.collisionCollider == null);
+  }
+
+  [Fact]
+  public void Job12_LevelObjects_MoveablePendulumMover()
+  {
+    Lemming l = Play.Walker(5.2f, 0);
+    Rigidbody crate = Play.Get<Rigidbody>("Moveable");
+    Play.Do("wait 0.02");
+    l.transform.position = new Vector3(12, -3);
+    crate.velocity = new Vector3(0.4f, 0);
+    Play.Do("wait 0.2");
+    Assert.True(crate.velocity.x < 0.01f);
+    Play.Do("wait 0.5");
+    crate.velocity = new Vector3(0.4f, 0);
+    Play.Do("wait 0.02");
+    Assert.Equal(0.4f, crate.velocity.x, 2);
+    crate.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 5));
+    Play.Do("wait 0.02");
+    Assert.Equal(1.5f, crate.transform.rotation.eulerAngles.z);
+
+    Assert.True(Play.Until(() => Play.Get<AudioSource>("Pendulum").isPlaying, 1));
+
+    Mover mover = Play.Get<Mover>("Mover");
+    AudioSource sound = mover.GetComponent<AudioSource>();
+    Play.Do("Mover OnTriggered");
+    Assert.True(sound.isPlaying);
+    Play.Do("wait 2.48");
+    Assert.Equal(-8, mover.transform.position.y, 1);
+    Play.Do("wait 2.5");
+    Assert.Equal(new Vector3(21, -4), mover.transform.position);
+    Assert.False(sound.isPlaying);
+    Assert.Contains(mover.clipDone, sound.oneShots);
+  }
 }
