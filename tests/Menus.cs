@@ -137,7 +137,7 @@ public class Menus
   }
 
   [Fact]
-  public void Job5_LevelMap_ProgressBarLockedButtonAndBack()
+  public void Job5_LevelMap_ProgressBarUnlockSoundLockedButtonAndBack()
   {
     Play.Menu();
     PlayerProfile.Instance.SetLevelStars("Level_1", 3);
@@ -148,7 +148,8 @@ public class Menus
     Play.Do("wait 1");
     Assert.Equal(400f / 3, map.imageProgress.rectTransform.rect.width, 2);
 
-    Play.Do("ButtonLevel3 OnClicked");
+    Play.Do("MenuGameMode OnLevelUnlocked", "ButtonLevel3 OnClicked");
+    Assert.True(map.GetComponent<AudioSource>().isPlaying);
     Assert.True(Play.Active("MenuGameMode"));
     Play.Do("MenuGameMode OnBackClicked");
     Assert.True(Play.Active("MenuMain"));
