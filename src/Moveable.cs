@@ -20,6 +20,8 @@ public class Moveable : MonoBehaviour
         if (limitRotationZ)
         {
             Vector3 rot = transform.rotation.eulerAngles;
+            // Euler angles read 0..360, so a tilt below zero is taken back under zero first.
+            if (rot.z > 180f) rot.z -= 360f;
             if(rot.z > 1.5f)
             {
                 rot.z = 1.5f;

@@ -42,12 +42,13 @@ namespace UnityEngine
     public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
   }
 
-  /// <summary>Kept as Euler angles in degrees.</summary>
+  /// <summary>Kept as Euler angles in degrees, each from 0 up to 360 as Unity reads them back.</summary>
   public struct Quaternion
   {
     public Vector3 eulerAngles;
     public static Quaternion identity => default;
-    public static Quaternion Euler(Vector3 euler) => new Quaternion { eulerAngles = euler };
+    public static Quaternion Euler(Vector3 euler) => new Quaternion { eulerAngles = new Vector3(Wrap(euler.x), Wrap(euler.y), Wrap(euler.z)) };
+    private static float Wrap(float degrees) => (degrees % 360 + 360) % 360;
   }
 
   public struct Color
