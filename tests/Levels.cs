@@ -228,6 +228,9 @@ public class Levels
     crate.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 5));
     Play.Do("wait 0.02");
     Assert.Equal(1.5f, crate.transform.rotation.eulerAngles.z);
+    crate.transform.rotation = Quaternion.Euler(new Vector3(0, 0, -5));
+    Play.Do("wait 0.02");
+    Assert.Equal(358.5f, crate.transform.rotation.eulerAngles.z);
 
     Assert.True(Play.Until(() => Play.Get<AudioSource>("Pendulum").isPlaying, 1));
 
