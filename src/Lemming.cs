@@ -237,6 +237,10 @@ public class Lemming : MonoBehaviour
         {
             bool startedWalkOver = false;
             DecideWalkOverOrTurn(out startedWalkOver);
+            // No collision starts this climb, so the collider ahead is stored for
+            // CheckObstacleWalkOver to compare against.
+            if (startedWalkOver && Physics.Raycast(transform.position + checkWalkOverOffset, moveSpeed.x > 0 ? Vector3.right : Vector3.left, out var hit, blockDistance, blockLayerMask))
+                walkingOverCollider = hit.collider;
         }
     }
 

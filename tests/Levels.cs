@@ -42,7 +42,10 @@ public class Levels
   {
     // Collisions with Moveable objects are ignored, so only the stuck check gets it over.
     Lemming l = Play.Walker(4.8f, 0);
-    Assert.True(Play.Until(() => l.transform.position.x > 6.3f, 3));
+    float top = 0;
+    Assert.True(Play.Until(() => { top = System.Math.Max(top, l.transform.position.y); return l.transform.position.x > 6.3f; }, 3));
+    // The climb ends on the step that takes its ray above the crate (0.3 high), not later.
+    Assert.InRange(top, 0.3f, 0.4f);
     Assert.True(l.moveSpeed.x > 0);
   }
 
