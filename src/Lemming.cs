@@ -354,10 +354,11 @@ public class Lemming : MonoBehaviour
     {
         if(setWalkState)        
             ability = Ability.Walker;
-        // Speed comes from the facing direction and is always 2. This discards any rush or climb
-        // scaling.
+        // Speed comes from the facing direction and is always 2, halved during a climb so that
+        // CancelWalkOver brings it back to 2. This discards any rush scaling.
         if (transform.right.x > 0) moveSpeed.x = 2;
         else moveSpeed.x = -2;
+        if (walkingOverObstacle) moveSpeed.x *= 0.5f;
 
         animator.SetTrigger("Walk");
     }
@@ -365,10 +366,11 @@ public class Lemming : MonoBehaviour
     private void CheckCollisionDetection()
     {        
         float magnitude = body.velocity.magnitude;        
-        // Continuous detection above 6 units/s or while falling; discrete again at 6 or below.
+        // Continuous detection above 6 units/s or while falling; discrete again at 6 or below once
+        // not falling.
         if((magnitude > 6 || isFalling) && body.collisionDetectionMode == CollisionDetectionMode.Discrete)
             body.collisionDetectionMode = CollisionDetectionMode.Continuous;            
-        else if(magnitude <= 6 && body.collisionDetectionMode == CollisionDetectionMode.Continuous)        
+        else if(magnitude <= 6 && !isFalling && body.collisionDetectionMode == CollisionDetectionMode.Continuous)        
             body.collisionDetectionMode = CollisionDetectionMode.Discrete;        
     }
 
