@@ -282,8 +282,7 @@ public class Lemming : MonoBehaviour
         if (!exploder.gameObject.activeSelf) exploder.gameObject.SetActive(true);
         if (immediately)
         {
-            LemmingExploder exploder = this.exploder.gameObject.GetComponent<LemmingExploder>();
-            exploder.ExplodeImmediately();
+            exploder.GetComponent<LemmingExploder>().ExplodeImmediately();
         }
     }
 
@@ -401,7 +400,7 @@ public class Lemming : MonoBehaviour
     public void CreateBomb()
     {
         // The bomb starts at zero scale in the left hand.
-        GameObject b = Instantiate(prefabBomb, character.transformLeftHand.position, Quaternion.identity) as GameObject;
+        GameObject b = Instantiate(prefabBomb, character.transformLeftHand.position, Quaternion.identity);
         b.transform.localScale = Vector3.zero;
         bomb = b.GetComponent<Bomb>();
         bomb.Arm();        
@@ -458,7 +457,7 @@ public class Lemming : MonoBehaviour
 
         // Deactivating leaves transform.position readable for the blast below.
         gameObject.SetActive(false);
-        GameObject e = Instantiate(prefabExplosion, transform.position + explodeParticleOffset, Quaternion.identity) as GameObject;
+        GameObject e = Instantiate(prefabExplosion, transform.position + explodeParticleOffset, Quaternion.identity);
         Destroy(e, 5.0f);
 
         GameObject[] explodables = GameObject.FindGameObjectsWithTag("Explodable");
@@ -590,7 +589,7 @@ public class Lemming : MonoBehaviour
             Destroy(collisionCollider);
             SayOuch();
 
-            GameObject b = Instantiate(prefabBlood, collision.contacts[0].point, Quaternion.identity) as GameObject;
+            GameObject b = Instantiate(prefabBlood, collision.contacts[0].point, Quaternion.identity);
             Destroy(b, 3.5f);
             game.OnLemmingsDeactivate(this);
         }
@@ -598,7 +597,7 @@ public class Lemming : MonoBehaviour
         else if(collision.collider.gameObject.CompareTag("Erase"))
         {
             game.OnLemmingsDeactivate(this);
-            GameObject b = Instantiate(prefabBlood, collision.contacts[0].point, Quaternion.identity) as GameObject;
+            GameObject b = Instantiate(prefabBlood, collision.contacts[0].point, Quaternion.identity);
             Destroy(b, 3.5f);
             Destroy(gameObject);
         }
@@ -684,7 +683,7 @@ public class Lemming : MonoBehaviour
     {
         // A prop copy of the bridge: colliders and the Bridge component are removed so it can't
         // interact. It starts at zero scale. Destroy takes effect at frame end.
-        GameObject g = Instantiate(prefabBridge.gameObject, Vector3.zero, Quaternion.identity) as GameObject;        
+        GameObject g = Instantiate(prefabBridge.gameObject, Vector3.zero, Quaternion.identity);        
         bridgeHand = g.GetComponent<Transform>();
         bridgeHand.localScale = Vector3.zero;
 
@@ -706,8 +705,7 @@ public class Lemming : MonoBehaviour
         // tall at scale 1 is raised 0.1, so its bottom sits at the feet.
         Vector3 forward = new Vector3(transform.right.x * 0.9f, (prefabBridge.colliderBox.size.y * prefabBridge.transform.localScale.y) / 2, 0);
 
-        GameObject g = Instantiate(prefabBridge.gameObject, transform.position + forward, Quaternion.identity) as GameObject;
-        Transform b = g.GetComponent<Transform>();
+        Instantiate(prefabBridge.gameObject, transform.position + forward, Quaternion.identity);
 
         bridgesToBuildLeft--;
         if (bridgesToBuildLeft == 0)

@@ -17,7 +17,7 @@ public class LemmingsManager : MonoBehaviour
 
     private void Spawn()
     {
-        GameObject lemming = Instantiate(prefabLemming, spawnPoint.position, Quaternion.identity) as GameObject;
+        Instantiate(prefabLemming, spawnPoint.position, Quaternion.identity);
         lemmingsSpawned++;
         lemmingsToSpawn--;
     }
