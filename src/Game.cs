@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class Game : MonoBehaviour
 {
-    public Global @global;
+    public Global global;
     public LemmingsManager lemmingsManager;
     public MenuPause menuPause;
     public int lemmingsSaved;
@@ -50,7 +50,7 @@ public class Game : MonoBehaviour
     public void Pause()
     {
         Time.timeScale = 0.0f;
-        @global.menuManager.PushMenu(menuPause);
+        global.menuManager.PushMenu(menuPause);
     }
 
     public void Resume()

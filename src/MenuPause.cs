@@ -25,13 +25,13 @@ public class MenuPause : Menu
   {
     Time.timeScale = 1.0f;
     GameEngineAudio.Instance.Click();
-    UnityEngine.Application.LoadLevel(Application.loadedLevel);
+    Application.LoadLevel(Application.loadedLevel);
   }
 
   public void OnResumeClicked()
   {
     GameEngineAudio.Instance.Click();
-    game.@global.menuManager.PopMenu();
+    game.global.menuManager.PopMenu();
     game.Resume();
   }
 }
