@@ -6,7 +6,7 @@ using Xunit;
 public class Levels
 {
   [Fact]
-  public void Job8_Spawning_FirstAfterDelayThenOneEachDelayThenStops()
+  public void Spawning_FirstAfterDelayThenOneEachDelayThenStops()
   {
     Play.Level();
     Play.Do("wait 0.9");
@@ -22,7 +22,7 @@ public class Levels
   }
 
   [Fact]
-  public void Job9_Walking_FlatClimbsStepFallsOffEdgeLandsTurnsAtWall()
+  public void Walking_FlatClimbsStepFallsOffEdgeLandsTurnsAtWall()
   {
     Lemming l = Play.Walker(-2, 0);
     Play.Do("wait 0.48");
@@ -61,7 +61,7 @@ public class Levels
   }
 
   [Fact]
-  public void Job10_Abilities_RushJumpBlock_BlockAndThrowBombOnlyForPlainWalkers()
+  public void Abilities_RushJumpBlock_BlockAndThrowBombOnlyForPlainWalkers()
   {
     Lemming l = Play.Walker(-3, 0);
     Play.Do("Lemming(Clone) Rush", "Lemming(Clone) Block");
@@ -173,7 +173,7 @@ public class Levels
   }
 
   [Fact]
-  public void Job11_HazardsAndGoal_FinishEraseGoalCountedOutOnce()
+  public void HazardsAndGoal_FinishEraseGoalCountedOutOnce()
   {
     Play.Level();
     Play.Get<LemmingsManager>("LemmingsManager").lemmingsToSpawn = 10;
@@ -215,7 +215,7 @@ public class Levels
   }
 
   [Fact]
-  public void Job12_LevelObjects_MoveablePendulumMover()
+  public void LevelObjects_MoveablePendulumMover()
   {
     Lemming l = Play.Walker(5.2f, 0);
     Rigidbody crate = Play.Get<Rigidbody>("Moveable");

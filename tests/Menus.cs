@@ -8,7 +8,7 @@ using Xunit;
 public class Menus
 {
   [Fact]
-  public void Job1_LoadingScreenReachesMainMenu_WithAndWithoutPatch()
+  public void LoadingScreenReachesMainMenu_WithAndWithoutPatch()
   {
     string patch = Path.GetTempFileName();
     TextWriter console = Console.Out;
@@ -31,7 +31,7 @@ public class Menus
   }
 
   [Fact]
-  public void Job2_MainMenu_AudioToggleAndQuitDialogButtons()
+  public void MainMenu_AudioToggleAndQuitDialogButtons()
   {
     Play.Menu();
     Text label = Play.Get<MenuMain>("MenuMain").labelAudio;
@@ -71,7 +71,7 @@ public class Menus
   }
 
   [Fact]
-  public void Job3_Header_OptionsNoAdsUnpaidLeaderboards()
+  public void Header_OptionsNoAdsUnpaidLeaderboards()
   {
     Play.Menu();
     Play.Do("MenuHeader OnNoAdsClicked", "MenuHeader OnGameCenterClicked");
@@ -109,7 +109,7 @@ public class Menus
   }
 
   [Fact]
-  public void Job4_Options_QualityCyclesAudioRestoreAndBack()
+  public void Options_QualityCyclesAudioRestoreAndBack()
   {
     Play.Menu();
     Play.Do("MenuHeader OnMenuOptions");
@@ -137,7 +137,7 @@ public class Menus
   }
 
   [Fact]
-  public void Job5_LevelMap_ProgressBarUnlockSoundLockedButtonAndBack()
+  public void LevelMap_ProgressBarUnlockSoundLockedButtonAndBack()
   {
     Play.Menu();
     PlayerProfile.Instance.SetLevelStars("Level_1", 3);
@@ -171,7 +171,7 @@ public class Menus
   }
 
   [Fact]
-  public void Job6_LevelLoading_NameHintSceneActivationAndMusic()
+  public void LevelLoading_NameHintSceneActivationAndMusic()
   {
     Play.Menu();
     Play.Do("MenuMain OnPlayClicked", "ButtonLevel1 OnClicked");
@@ -190,7 +190,7 @@ public class Menus
   }
 
   [Fact]
-  public void Job7_Decoration_LogoDriftsDotsCycleMenuWalkersUpToMax()
+  public void Decoration_LogoDriftsDotsCycleMenuWalkersUpToMax()
   {
     Play.Menu();
     Transform logo = GameObject.Find("Logo").transform;

@@ -21,7 +21,7 @@ public class Progress
   private static float ContentX => GameObject.Find("Content").transform.localPosition.x;
 
   [Fact]
-  public void Job13_LevelEnd_MapShowsNewProgressUnlocksNextAndScrollsNear()
+  public void LevelEnd_MapShowsNewProgressUnlocksNextAndScrollsNear()
   {
     Play.Menu();
     PlayLevel(1);
@@ -61,7 +61,7 @@ public class Progress
   }
 
   [Fact]
-  public void Job14_Pause_ResumeRestartAbort()
+  public void Pause_ResumeRestartAbort()
   {
     Play.Level();
     Play.Do("wait 1.5", "Game Pause");
