@@ -86,7 +86,7 @@ public class MenuGameMode : Menu
   {
     // Each level gives at most three stars. Example: 10 levels with 2 gold and 1 bronze give 7 of
     // 30 stars, about 23%.
-    int totalLevels = PlayerProfile.Instance.GetLevelCount() * 3;
+    int totalStars = PlayerProfile.Instance.GetLevelCount() * 3;
 
     int numGold;
     int numSilver;
@@ -96,7 +96,7 @@ public class MenuGameMode : Menu
 
     int gotStars = numGold * 3 + numSilver * 2 + numBronze;
 
-    progress = 100.0f / totalLevels * gotStars;
+    progress = 100.0f / totalStars * gotStars;
   }
 
   public override void Update()
@@ -115,8 +115,8 @@ public class MenuGameMode : Menu
       }
 
       // Example: a 400 unit bar at 25% becomes 100 units wide.
-      float scale = maxProgressWidth / 100.0f * setProgress;
-      imageProgress.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, scale);
+      float width = maxProgressWidth / 100.0f * setProgress;
+      imageProgress.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
       textProgress.text = string.Empty + (int)progress + "%";
     }
   }
